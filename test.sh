@@ -14,4 +14,6 @@ fi
 gcc -shared -fPIC -O2 -o stubs/kernel32.so stubs/kernel32.c
 dotnet build Solution.sln
 
+# A registry of its own, with no COM class registered.
+export MONO_REGISTRY_PATH="$(mktemp -d)"
 LD_PRELOAD="$PWD/stubs/kernel32.so" xvfb-run -a dotnet test Solution.sln --no-build
