@@ -29,6 +29,8 @@ namespace Tests
                 Assert.False(MyOrder.IsActive(order) || MyOrder.IsActive(s), s.ToString());
                 Assert.True(MyOrder.IsNotActive(order) && MyOrder.IsNotActive(s), s.ToString());
             }
+            Assert.False(MyOrder.IsActive(new MyOrder()) || MyOrder.IsActive((MyOrder.OrderState)0));
+            Assert.False(MyOrder.IsNotActive(new MyOrder()) || MyOrder.IsNotActive((MyOrder.OrderState)0));
         }
 
         [Fact]
@@ -89,9 +91,10 @@ namespace Tests
                 new UserAccount { no = "1", portfolio = "C" },
                 new UserAccount { no = "2", portfolio = "A" },
                 new UserAccount { no = "3", portfolio = "B" },
+                new UserAccount { no = "4" },
             };
             accounts.Sort(UserAccount.Comparer);
-            Assert.Equal(new[] { "2", "3", "1" }, accounts.ConvertAll(a => a.no));
+            Assert.Equal(new[] { "4", "2", "3", "1" }, accounts.ConvertAll(a => a.no));
         }
     }
 }

@@ -34,7 +34,7 @@ namespace PelteTra
     }
   	
   	/// <summary>
-  	/// The IsActive helpers rely on these numbers: values below EXPIRED plus PARTIAL are live.
+  	/// The IsActive helpers rely on these numbers: values from PENDING to below EXPIRED, plus PARTIAL, are live.
   	/// Renumbering breaks them.
   	/// </summary>
   	public enum OrderState {
@@ -56,7 +56,7 @@ namespace PelteTra
   	public static bool IsActive(MyOrder order)
   	{
       int state = (int)order.state;
-      return state < (int)OrderState.ST_ORDER_STATE_EXPIRED ||
+      return state >= (int)OrderState.ST_ORDER_STATE_PENDING && state < (int)OrderState.ST_ORDER_STATE_EXPIRED ||
              state == (int)OrderState.ST_ORDER_STATE_PARTIAL;
   	}
     
@@ -66,7 +66,7 @@ namespace PelteTra
   	public static bool IsActive(OrderState state)
   	{
       int s = (int)state;
-      return s < (int)OrderState.ST_ORDER_STATE_EXPIRED ||
+      return s >= (int)OrderState.ST_ORDER_STATE_PENDING && s < (int)OrderState.ST_ORDER_STATE_EXPIRED ||
              s == (int)OrderState.ST_ORDER_STATE_PARTIAL;
   	}
     

@@ -11,7 +11,7 @@ namespace PelteTra
     /// Uses the culture-sensitive string CompareTo and throws if x or y is null; a null portfolio
     /// sorts before any other.
     /// </summary>
-    private struct UAC : IComparer<UserAccount> { public int Compare(UserAccount x, UserAccount y) { return x.portfolio.CompareTo(y.portfolio); } }
+    private struct UAC : IComparer<UserAccount> { public int Compare(UserAccount x, UserAccount y) { return string.Compare(x.portfolio, y.portfolio); } }
     public static readonly IComparer<UserAccount> Comparer = new UAC();
     public string no { get; set; }
     public string name { get; set; }
