@@ -817,7 +817,7 @@ namespace APF
 
                 // Moves the Lower point just past the Upper end onto the Upper end X. Every Lower
                 // point after it is dropped next, so both borders stop at the same X.
-                Lower[idx + 1] = new Point(Upper[Upper.Count - 1].X, b * Lower[idx + 1].X + a);
+                Lower[idx + 1] = new Point(Upper[Upper.Count - 1].X, b * X + a);
 
                 //remove extra points and lines
                 Lower.RemoveRange(idx + 2, Lower.Count - (idx + 2));
@@ -857,7 +857,7 @@ namespace APF
                 double b = (Upper[idx].Y - Upper[idx + 1].Y) / (Upper[idx].X - Upper[idx + 1].X);
                 double a = Upper[idx].Y - b * Upper[idx].X;
 
-                Upper[idx + 1] = new Point(Lower[Lower.Count - 1].X, b * Upper[idx + 1].X + a);
+                Upper[idx + 1] = new Point(Lower[Lower.Count - 1].X, b * X + a);
 
                 //remove extra points and lines
                 Upper.RemoveRange(idx + 2, Upper.Count - (idx + 2));
@@ -891,7 +891,7 @@ namespace APF
                 double b = (Lower[idx].Y - Lower[idx + 1].Y) / (Lower[idx].X - Lower[idx + 1].X);
                 double a = Lower[idx].Y - b * Lower[idx].X;
 
-                Lower[idx] = new Point(Upper[0].X, b * Lower[idx].X + a);
+                Lower[idx] = new Point(Upper[0].X, b * Upper[0].X + a);
 
                 //remove extra points and lines
                 Lower.RemoveRange(0, idx);
@@ -927,7 +927,7 @@ namespace APF
                 double b = (Upper[idx].Y - Upper[idx + 1].Y) / (Upper[idx].X - Upper[idx + 1].X);
                 double a = Upper[idx].Y - b * Upper[idx].X;
 
-                Upper[idx] = new Point(Lower[0].X, b * Upper[idx].X + a);
+                Upper[idx] = new Point(Lower[0].X, b * Lower[0].X + a);
 
                 //remove extra points and lines
                 Upper.RemoveRange(0, idx);
@@ -1268,7 +1268,7 @@ namespace APF
         {
             // Finds the border the ellipse belongs to and sets the drag limits. X must stay
             // between the neighbouring points in pixels. The first point stops 5 px from the left,
-            // the last at Width - 5.
+            // the last at ActualWidth - 5.
             Ellipse elip = (Ellipse)sender;
             bool found = false;
 
@@ -1285,7 +1285,7 @@ namespace APF
                     SelPoints = Upper;
                     SelLinesDoNotCross = LowerLines;
                     SelMinX = SelIndex == 0 ? 5 : GetX(Upper[SelIndex - 1].X);
-                    SelMaxX = SelIndex == Upper.Count - 1 ? Width - 5 : GetX(Upper[SelIndex + 1].X);
+                    SelMaxX = SelIndex == Upper.Count - 1 ? ActualWidth - 5 : GetX(Upper[SelIndex + 1].X);
                     SelLeftLine = SelIndex == 0 ? null : UpperLines[SelIndex - 1];
                     // The last point's index equals the line count, so it has no right line.
                     SelRightLine = SelIndex == UpperLines.Count ? null : UpperLines[SelIndex];
@@ -1299,7 +1299,7 @@ namespace APF
                         SelPoints = Lower;
                         SelLinesDoNotCross = UpperLines;
                         SelMinX = SelIndex == 0 ? 5 : GetX(Lower[SelIndex - 1].X);
-                        SelMaxX = SelIndex == Lower.Count - 1 ? Width - 5 : GetX(Lower[SelIndex + 1].X);
+                        SelMaxX = SelIndex == Lower.Count - 1 ? ActualWidth - 5 : GetX(Lower[SelIndex + 1].X);
                         SelLeftLine = SelIndex == 0 ? null : LowerLines[SelIndex - 1];
                         SelRightLine = SelIndex == LowerLines.Count ? null : LowerLines[SelIndex];
                     }
