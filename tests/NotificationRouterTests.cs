@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Threading;
 using System.Windows.Forms;
 using NotificationRouter;
 using Xunit;
@@ -32,7 +33,15 @@ namespace Tests
                 Received.Add(n);
                 if (n.No == 100)
                     SendNotification(new TestNotification("TICK", 101));
+                if (n.No == 200)
+                {
+                    var worker = new Thread(() => SendNotification(new TestNotification("TICK", 201)));
+                    worker.Start();
+                    WorkerFinished = worker.Join(2000);
+                }
             }
+
+            public bool WorkerFinished;
 
             [ThreadStatic] public static bool RegisterTwice;
         }
@@ -83,6 +92,12 @@ namespace Tests
             router.SendNotification(new TestNotification("TICK", 100));
             PumpUntil(() => router.Received.Count == 2);
             Assert.Equal(101, router.Received[1].No);
+
+            // A handler that waits for a worker thread's send must not block it.
+            router.SendNotification(new TestNotification("TICK", 200));
+            PumpUntil(() => router.Received.Count == 4);
+            Assert.True(router.WorkerFinished);
+            Assert.Equal(201, router.Received[3].No);
         }
 
         [Fact]

@@ -157,28 +157,29 @@ namespace NotificationRouter
         private void timerProc()
         {
             AbstractNotification notification;
-            lock (_lock)                                                            //LOCK flag again, it will prevent other notifications untill this flag is on
+            // The whole queue is drained per tick, in FIFO order.
+            while (true)                                                            //Dequeue all the notifications in the queue
             {
-                // The whole queue is drained per tick, in FIFO order.
-                while (notificationQueue.Count > 0)                                 //Dequeue all the notifications in the queue
+                lock (_lock)                                                        //LOCK flag again, held only while a notification is taken off the queue
                 {
+                    if (notificationQueue.Count == 0)
+                        break;
                     notification = notificationQueue.Dequeue();                
-                    // A null NotificationType throws from ContainsKey and stops this tick's drain.
-                    if (_mCallBacks.ContainsKey(notification.NotificationType))     // Invoke call back method for each notification (message), notification.notificationType maps out the call back method.
-                    {
-                        // Only handled messages get a sent stamp; unhandled ones keep senttime 0.
-                        notification.senttime = NativeUtils.GetHiResCounter();      // Performance timer
-                        // The handler runs while the lock is held, so senders on other threads
-                        // block until it returns; a handler that calls SendNotification on the UI
-                        // thread re-enters the lock and its message is delivered in this same
-                        // loop.
-                        _mCallBacks[notification.NotificationType](notification);   // Invokes the Call back ( event handler ). Service given call back method would be invoked
-                    }
-                    else 
-                    {
-                        // Messages with no handler are logged and dropped, not re-queued.
-                        Trace.TraceError("Event with name {0} not found in Type = {1}.", notification.NotificationType, GetType().Name);
-                    }
+                }
+                // A null NotificationType throws from ContainsKey and stops this tick's drain.
+                if (_mCallBacks.ContainsKey(notification.NotificationType))     // Invoke call back method for each notification (message), notification.notificationType maps out the call back method.
+                {
+                    // Only handled messages get a sent stamp; unhandled ones keep senttime 0.
+                    notification.senttime = NativeUtils.GetHiResCounter();      // Performance timer
+                    // The handler runs without the lock, so senders on other threads never
+                    // wait for it; a message sent while it runs, from any thread, is
+                    // delivered in this same loop.
+                    _mCallBacks[notification.NotificationType](notification);   // Invokes the Call back ( event handler ). Service given call back method would be invoked
+                }
+                else 
+                {
+                    // Messages with no handler are logged and dropped, not re-queued.
+                    Trace.TraceError("Event with name {0} not found in Type = {1}.", notification.NotificationType, GetType().Name);
                 }
             }
         }
