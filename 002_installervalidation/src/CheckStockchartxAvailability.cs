@@ -25,6 +25,10 @@ namespace installer_validation
                 var aClass = new SStockChartCoClass();
 
                 ptr = Marshal.GetIUnknownForObjectInContext(aClass);
+                // The pointer holds a reference of its own; only its existence is checked, so that
+                // reference is released at once.
+                if (ptr != IntPtr.Zero)
+                    Marshal.Release(ptr);
             }
             catch (COMException ex)
             {
@@ -44,6 +48,8 @@ namespace installer_validation
                 var tScript = new STradeScript();
 
                 ptr = Marshal.GetIUnknownForObjectInContext(tScript);
+                if (ptr != IntPtr.Zero)
+                    Marshal.Release(ptr);
             }
             catch (COMException ex)
             {
