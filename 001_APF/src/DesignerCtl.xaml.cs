@@ -1116,6 +1116,11 @@ namespace APF
 
             #region New point is clicked
 
+            // After the first point, the click is taken where UserControl_MouseMove last let the
+            // line end, so a click past its checks is not stored.
+            if (CurrentLine != null)
+                m_posCurr = new Point(CurrentLine.X2, CurrentLine.Y2);
+
             //Store start pos for future references
             startX = m_posCurr.X;
             // UserControl_MouseMove treats non-zero startX and startY as a sign that a point
@@ -1201,9 +1206,10 @@ namespace APF
         private void SelEllipse_OnMouseUp(object sender, MouseButtonEventArgs e)
         {
             Ellipse elip = (Ellipse)sender;
-            // The point is stored from the release position. Polygons, grid and lines are then
-            // rebuilt from the lists, and PaintLines snaps the ellipse to the stored point.
-            Point pt = e.GetPosition(G);
+            // The point is stored from the last position that passed the bounds and crossing
+            // checks in SelEllipse_OnMouseMove, not the release position. Polygons, grid and lines
+            // are then rebuilt from the lists, and PaintLines snaps the ellipse to the stored point.
+            Point pt = SelStartPos;
             SelMoveStarted = false;
             elip.ReleaseMouseCapture();
 

@@ -223,7 +223,15 @@ namespace APF
             enterNode.AppendChild(rootNode);
             Designer.Save(rootNode, xmlDoc);
 
-            xmlDoc.Save(fileDialog.FileName);
+            try
+            {
+                xmlDoc.Save(fileDialog.FileName);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Failed to save", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             MessageBox.Show("Definitions saved!", "", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
@@ -277,9 +285,9 @@ namespace APF
 
         private void miHelpContents_Click(object sender, RoutedEventArgs e)
         {
-            // The relative name is resolved against the current working directory, not the
-            // executable's folder.
-            System.Diagnostics.Process.Start("Apr.pdf");
+            // The name is resolved against the executable's folder, whatever the current working
+            // directory.
+            System.Diagnostics.Process.Start(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Apr.pdf"));
         }
 
         private void miHelpAbout_Click(object sender, RoutedEventArgs e)
