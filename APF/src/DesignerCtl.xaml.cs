@@ -764,14 +764,14 @@ namespace APF
                 UpperLines[idx].X2 = GetX(Upper[idx + 1].X);
                 UpperLines[idx].Y2 = GetY(Upper[idx + 1].Y);
 
-                // Subtracting 5 centres the 10 px ellipse on the point.
-                UpperSel[idx].SetValue(Canvas.LeftProperty, GetX(Upper[idx].X) - 5);
-                UpperSel[idx].SetValue(Canvas.TopProperty, GetY(Upper[idx].Y) - 5);
+                // Subtracting SelSize centres the 10 px ellipse on the point.
+                UpperSel[idx].SetValue(Canvas.LeftProperty, GetX(Upper[idx].X) - SelSize);
+                UpperSel[idx].SetValue(Canvas.TopProperty, GetY(Upper[idx].Y) - SelSize);
             }
             if (UpperSel.Count > 0)
             {
-                UpperSel[idx].SetValue(Canvas.LeftProperty, GetX(Upper[idx].X) - 5);
-                UpperSel[idx].SetValue(Canvas.TopProperty, GetY(Upper[idx].Y) - 5);
+                UpperSel[idx].SetValue(Canvas.LeftProperty, GetX(Upper[idx].X) - SelSize);
+                UpperSel[idx].SetValue(Canvas.TopProperty, GetY(Upper[idx].Y) - SelSize);
             }
 
             idx = 0;
@@ -782,13 +782,13 @@ namespace APF
                 LowerLines[idx].X2 = GetX(Lower[idx + 1].X);
                 LowerLines[idx].Y2 = GetY(Lower[idx + 1].Y);
 
-                LowerSel[idx].SetValue(Canvas.LeftProperty, GetX(Lower[idx].X) - 5);
-                LowerSel[idx].SetValue(Canvas.TopProperty, GetY(Lower[idx].Y) - 5);
+                LowerSel[idx].SetValue(Canvas.LeftProperty, GetX(Lower[idx].X) - SelSize);
+                LowerSel[idx].SetValue(Canvas.TopProperty, GetY(Lower[idx].Y) - SelSize);
             }
             if (LowerSel.Count > 0)
             {
-                LowerSel[idx].SetValue(Canvas.LeftProperty, GetX(Lower[idx].X) - 5);
-                LowerSel[idx].SetValue(Canvas.TopProperty, GetY(Lower[idx].Y) - 5);
+                LowerSel[idx].SetValue(Canvas.LeftProperty, GetX(Lower[idx].X) - SelSize);
+                LowerSel[idx].SetValue(Canvas.TopProperty, GetY(Lower[idx].Y) - SelSize);
             }
         }
 
@@ -823,8 +823,8 @@ namespace APF
                 Lower.RemoveRange(idx + 2, Lower.Count - (idx + 2));
                 // Lower has already lost its tail here, but index idx + 1 is not shifted by that.
                 // It still names the kept end point and its ellipse.
-                LowerSel[idx + 1].SetValue(Canvas.LeftProperty, GetX(Lower[idx + 1].X) - 5);
-                LowerSel[idx + 1].SetValue(Canvas.TopProperty, GetY(Lower[idx + 1].Y) - 5);
+                LowerSel[idx + 1].SetValue(Canvas.LeftProperty, GetX(Lower[idx + 1].X) - SelSize);
+                LowerSel[idx + 1].SetValue(Canvas.TopProperty, GetY(Lower[idx + 1].Y) - SelSize);
 
                 // Shapes are taken off the canvas before their list entries are dropped, because
                 // the lists hold the only references to them.
@@ -861,8 +861,8 @@ namespace APF
 
                 //remove extra points and lines
                 Upper.RemoveRange(idx + 2, Upper.Count - (idx + 2));
-                UpperSel[idx + 1].SetValue(Canvas.LeftProperty, GetX(Upper[idx + 1].X) - 5);
-                UpperSel[idx + 1].SetValue(Canvas.TopProperty, GetY(Upper[idx + 1].Y) - 5);
+                UpperSel[idx + 1].SetValue(Canvas.LeftProperty, GetX(Upper[idx + 1].X) - SelSize);
+                UpperSel[idx + 1].SetValue(Canvas.TopProperty, GetY(Upper[idx + 1].Y) - SelSize);
 
                 for (int j = idx + 2; j < UpperSel.Count; j++)
                     G.Children.Remove(UpperSel[j]);
@@ -897,8 +897,8 @@ namespace APF
                 Lower.RemoveRange(0, idx);
                 // This runs after Lower is shifted but before LowerSel is. The moved point is now
                 // Lower[0], while its ellipse is still LowerSel[idx].
-                LowerSel[idx].SetValue(Canvas.LeftProperty, GetX(Lower[0].X) - 5);
-                LowerSel[idx].SetValue(Canvas.TopProperty, GetY(Lower[0].Y) - 5);
+                LowerSel[idx].SetValue(Canvas.LeftProperty, GetX(Lower[0].X) - SelSize);
+                LowerSel[idx].SetValue(Canvas.TopProperty, GetY(Lower[0].Y) - SelSize);
 
                 for (int j = 0; j < idx; j++)
                     G.Children.Remove(LowerSel[j]);
@@ -932,8 +932,8 @@ namespace APF
                 //remove extra points and lines
                 Upper.RemoveRange(0, idx);
 
-                UpperSel[idx].SetValue(Canvas.LeftProperty, GetX(Upper[0].X) - 5);
-                UpperSel[idx].SetValue(Canvas.TopProperty, GetY(Upper[0].Y) - 5);
+                UpperSel[idx].SetValue(Canvas.LeftProperty, GetX(Upper[0].X) - SelSize);
+                UpperSel[idx].SetValue(Canvas.TopProperty, GetY(Upper[0].Y) - SelSize);
 
                 for (int j = 0; j < idx; j++)
                     G.Children.Remove(UpperSel[j]);
@@ -1038,8 +1038,8 @@ namespace APF
         private Ellipse CreateEllipse(double X, double Y, DrawingModeType drawingMode)
         {
             var elip = new Ellipse();
-            elip.SetValue(Canvas.LeftProperty, X - 5);
-            elip.SetValue(Canvas.TopProperty, Y - 5);
+            elip.SetValue(Canvas.LeftProperty, X - SelSize);
+            elip.SetValue(Canvas.TopProperty, Y - SelSize);
             elip.Width = 10;
             elip.Height = 10;
             elip.Stroke = Brushes.Transparent;
@@ -1273,8 +1273,8 @@ namespace APF
         private void SelEllipse_OnMouseDown(object sender, MouseButtonEventArgs e)
         {
             // Finds the border the ellipse belongs to and sets the drag limits. X must stay
-            // between the neighbouring points in pixels. The first point stops 5 px from the left,
-            // the last at ActualWidth - 5.
+            // between the neighbouring points in pixels. The first point stops SelSize px from the
+            // left, the last at ActualWidth - SelSize.
             Ellipse elip = (Ellipse)sender;
             bool found = false;
 
@@ -1290,8 +1290,8 @@ namespace APF
                     found = true;
                     SelPoints = Upper;
                     SelLinesDoNotCross = LowerLines;
-                    SelMinX = SelIndex == 0 ? 5 : GetX(Upper[SelIndex - 1].X);
-                    SelMaxX = SelIndex == Upper.Count - 1 ? ActualWidth - 5 : GetX(Upper[SelIndex + 1].X);
+                    SelMinX = SelIndex == 0 ? SelSize : GetX(Upper[SelIndex - 1].X);
+                    SelMaxX = SelIndex == Upper.Count - 1 ? ActualWidth - SelSize : GetX(Upper[SelIndex + 1].X);
                     SelLeftLine = SelIndex == 0 ? null : UpperLines[SelIndex - 1];
                     // The last point's index equals the line count, so it has no right line.
                     SelRightLine = SelIndex == UpperLines.Count ? null : UpperLines[SelIndex];
@@ -1304,8 +1304,8 @@ namespace APF
                         found = true;
                         SelPoints = Lower;
                         SelLinesDoNotCross = UpperLines;
-                        SelMinX = SelIndex == 0 ? 5 : GetX(Lower[SelIndex - 1].X);
-                        SelMaxX = SelIndex == Lower.Count - 1 ? ActualWidth - 5 : GetX(Lower[SelIndex + 1].X);
+                        SelMinX = SelIndex == 0 ? SelSize : GetX(Lower[SelIndex - 1].X);
+                        SelMaxX = SelIndex == Lower.Count - 1 ? ActualWidth - SelSize : GetX(Lower[SelIndex + 1].X);
                         SelLeftLine = SelIndex == 0 ? null : LowerLines[SelIndex - 1];
                         SelRightLine = SelIndex == LowerLines.Count ? null : LowerLines[SelIndex];
                     }
