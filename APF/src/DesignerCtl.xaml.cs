@@ -441,38 +441,38 @@ namespace APF
                     return;
                 }
 
-                XmlElement el = (XmlElement)elDesigner["Title"];
+                XmlElement el = elDesigner["Title"];
                 Title = el != null ? el.InnerText : "";
 
-                XmlElement el1 = (XmlElement)elDesigner["Notes"];
+                XmlElement el1 = elDesigner["Notes"];
                 Notes = el1 != null ? el1.InnerText : "";
 
-                XmlElement el2 = (XmlElement)elDesigner["MaxBars"];
+                XmlElement el2 = elDesigner["MaxBars"];
                 // A value outside a setter's range is ignored and the previous value kept. Text
                 // that does not parse throws into the catch below. The fallbacks match the field
                 // defaults.
                 MaxBars = Convert.ToInt32(el2 != null ? el2.InnerText : "50");
-                XmlElement el3 = (XmlElement)elDesigner["MinBars"];
+                XmlElement el3 = elDesigner["MinBars"];
                 MinBars = Convert.ToInt32(el3 != null ? el3.InnerText : "10");
 
-                XmlElement el4 = (XmlElement)elDesigner["FitnessThreshold"];
+                XmlElement el4 = elDesigner["FitnessThreshold"];
                 FitnessThreshold = Convert.ToDouble(el4 != null ? el4.InnerText : "0.3");
 
-                XmlElement el5 = (XmlElement)elDesigner["BreakoutErrorThreshold"];
+                XmlElement el5 = elDesigner["BreakoutErrorThreshold"];
                 BreakoutErrorThreshold = Convert.ToDouble(el5 != null ? el5.InnerText : "0.3");
-                XmlElement el6 = (XmlElement)elDesigner["PointBreakoutErrorThreshold"];
+                XmlElement el6 = elDesigner["PointBreakoutErrorThreshold"];
                 PointBreakoutErrorThreshold = Convert.ToDouble(el6 != null ? el6.InnerText : "0.25");
 
-                XmlElement el7 = (XmlElement)elDesigner["ChannelError"];
+                XmlElement el7 = elDesigner["ChannelError"];
                 ChannelError = Convert.ToDouble(el7 != null ? el7.InnerText : "0.3");
 
-                XmlElement el8 = (XmlElement)elDesigner["PointError"];
+                XmlElement el8 = elDesigner["PointError"];
                 PointError = Convert.ToDouble(el8 != null ? el8.InnerText : "0.2");
 
                 PaintGrid();
                 foreach (string PartTag in new[] { "High", "Low" })
                 {
-                    XmlElement el9 = (XmlElement)elDesigner[PartTag];
+                    XmlElement el9 = elDesigner[PartTag];
                     if (el9 == null)
                         continue;
 
@@ -486,8 +486,8 @@ namespace APF
                     // skipped and takes no index.
                     foreach (XmlNode node in el9.ChildNodes)
                     {
-                        XmlElement elX = (XmlElement)node["X"];
-                        XmlElement elY = (XmlElement)node["Y"];
+                        XmlElement elX = node["X"];
+                        XmlElement elY = node["Y"];
                         if (elX == null || elY == null)
                             continue;
 
@@ -571,8 +571,7 @@ namespace APF
             if (Y1 < Y2)
                 Swap(ref Y1, ref Y2);
 
-            double angle1 = Math.Atan((Y1 - Y2) / (X1 - X2 + 0.01)) * 180.0 / Math.PI;
-            return (int)angle1;
+            return (int)(Math.Atan((Y1 - Y2) / (X1 - X2 + 0.01)) * 180.0 / Math.PI);
         }
 
         #region Getters
@@ -703,13 +702,12 @@ namespace APF
         /// </summary>
         private void PaintGrid()
         {
-            const int ysteps = YSteps;
             // Nine lines sit at step..9 * step, and ten labels at 0..9 * step. Shapes already in
             // YLines and YText are reused by index, so repeat calls only move them.
-            double step = ActualHeight / ysteps;
+            double step = ActualHeight / YSteps;
 
             double pos = 0;
-            for (int i = 0; i < ysteps - 1; i++)
+            for (int i = 0; i < YSteps - 1; i++)
             {
                 pos += step;
                 Line line;
@@ -729,7 +727,7 @@ namespace APF
 
             //Y Labels
             pos = 0;
-            for (int i = -1; i < ysteps - 1; i++)
+            for (int i = -1; i < YSteps - 1; i++)
             {
                 TextBlock label;
                 if (i + 1 < YText.Count)
@@ -738,7 +736,7 @@ namespace APF
                 {
                     // Because i starts at -1, labels run from 100% (i = -1 gives 100 - 0) down to
                     // 10% (i = 8 gives 100 - 90). Text is set only when a label is created.
-                    label = new TextBlock {Text = (100 - ((i + 1) * ysteps)) + "%"};
+                    label = new TextBlock {Text = (100 - ((i + 1) * YSteps)) + "%"};
                     G.Children.Add(label);
                     YText.Add(label);
                 }
@@ -1263,7 +1261,7 @@ namespace APF
             // advances when a move is accepted.
             elip.SetValue(Canvas.LeftProperty, (double)elip.GetValue(Canvas.LeftProperty) - (SelStartPos.X - pt.X));
             elip.SetValue(Canvas.TopProperty, (double)elip.GetValue(Canvas.TopProperty) - (SelStartPos.Y - pt.Y));
-            SelStartPos = new Point(pt.X, pt.Y);
+            SelStartPos = pt;
 
         }
 
