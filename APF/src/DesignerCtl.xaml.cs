@@ -441,39 +441,39 @@ namespace APF
                     return;
                 }
 
-                XmlElement el = elDesigner["Title"];
-                Title = el != null ? el.InnerText : "";
+                XmlElement elTitle = elDesigner["Title"];
+                Title = elTitle != null ? elTitle.InnerText : "";
 
-                XmlElement el1 = elDesigner["Notes"];
-                Notes = el1 != null ? el1.InnerText : "";
+                XmlElement elNotes = elDesigner["Notes"];
+                Notes = elNotes != null ? elNotes.InnerText : "";
 
-                XmlElement el2 = elDesigner["MaxBars"];
+                XmlElement elMaxBars = elDesigner["MaxBars"];
                 // A value outside a setter's range is ignored and the previous value kept. Text
                 // that does not parse throws into the catch below. The fallbacks match the field
                 // defaults.
-                MaxBars = Convert.ToInt32(el2 != null ? el2.InnerText : "50");
-                XmlElement el3 = elDesigner["MinBars"];
-                MinBars = Convert.ToInt32(el3 != null ? el3.InnerText : "10");
+                MaxBars = Convert.ToInt32(elMaxBars != null ? elMaxBars.InnerText : "50");
+                XmlElement elMinBars = elDesigner["MinBars"];
+                MinBars = Convert.ToInt32(elMinBars != null ? elMinBars.InnerText : "10");
 
-                XmlElement el4 = elDesigner["FitnessThreshold"];
-                FitnessThreshold = Convert.ToDouble(el4 != null ? el4.InnerText : "0.3");
+                XmlElement elFitnessThreshold = elDesigner["FitnessThreshold"];
+                FitnessThreshold = Convert.ToDouble(elFitnessThreshold != null ? elFitnessThreshold.InnerText : "0.3");
 
-                XmlElement el5 = elDesigner["BreakoutErrorThreshold"];
-                BreakoutErrorThreshold = Convert.ToDouble(el5 != null ? el5.InnerText : "0.3");
-                XmlElement el6 = elDesigner["PointBreakoutErrorThreshold"];
-                PointBreakoutErrorThreshold = Convert.ToDouble(el6 != null ? el6.InnerText : "0.25");
+                XmlElement elBreakoutErrorThreshold = elDesigner["BreakoutErrorThreshold"];
+                BreakoutErrorThreshold = Convert.ToDouble(elBreakoutErrorThreshold != null ? elBreakoutErrorThreshold.InnerText : "0.3");
+                XmlElement elPointBreakoutErrorThreshold = elDesigner["PointBreakoutErrorThreshold"];
+                PointBreakoutErrorThreshold = Convert.ToDouble(elPointBreakoutErrorThreshold != null ? elPointBreakoutErrorThreshold.InnerText : "0.25");
 
-                XmlElement el7 = elDesigner["ChannelError"];
-                ChannelError = Convert.ToDouble(el7 != null ? el7.InnerText : "0.3");
+                XmlElement elChannelError = elDesigner["ChannelError"];
+                ChannelError = Convert.ToDouble(elChannelError != null ? elChannelError.InnerText : "0.3");
 
-                XmlElement el8 = elDesigner["PointError"];
-                PointError = Convert.ToDouble(el8 != null ? el8.InnerText : "0.2");
+                XmlElement elPointError = elDesigner["PointError"];
+                PointError = Convert.ToDouble(elPointError != null ? elPointError.InnerText : "0.2");
 
                 PaintGrid();
                 foreach (string PartTag in new[] { "High", "Low" })
                 {
-                    XmlElement el9 = elDesigner[PartTag];
-                    if (el9 == null)
+                    XmlElement elPart = elDesigner[PartTag];
+                    if (elPart == null)
                         continue;
 
                     List<Point> NodesList = PartTag == "High" ? Upper : Lower;
@@ -484,7 +484,7 @@ namespace APF
                     int idx = 0;
                     // Points are appended to the current lists. A child without both X and Y is
                     // skipped and takes no index.
-                    foreach (XmlNode node in el9.ChildNodes)
+                    foreach (XmlNode node in elPart.ChildNodes)
                     {
                         XmlElement elX = node["X"];
                         XmlElement elY = node["Y"];
@@ -1068,7 +1068,7 @@ namespace APF
             //"Initial point of "Low Pattern" can't be above "High Pattern";
             //"Initial point of "High Pattern" can't be below "Low Pattern";
 
-            Point m_posCurr = e.GetPosition(G);
+            Point posCurr = e.GetPosition(G);
 
             if (m_drawingMode == DrawingModeType.Lower)
             {
@@ -1078,14 +1078,14 @@ namespace APF
                     // the bottom edge. If any Upper line crosses it, the click lies above the
                     // upper border and is rejected. Later points are kept from crossing by
                     // UserControl_MouseMove.
-                    Point bottomLeftPoint = new Point(m_posCurr.X, ActualHeight);
+                    Point bottomLeftPoint = new Point(posCurr.X, ActualHeight);
 
                     foreach (Line line in UpperLines)
                     {
                         if (!
                              HasIntersection(
                                  line.X1, line.Y1, line.X2, line.Y2,
-                                 m_posCurr.X, m_posCurr.Y, bottomLeftPoint.X, bottomLeftPoint.Y)
+                                 posCurr.X, posCurr.Y, bottomLeftPoint.X, bottomLeftPoint.Y)
                            )
                             continue;
 
@@ -1098,12 +1098,12 @@ namespace APF
             else if (m_drawingMode == DrawingModeType.Upper && Upper.Count == 0)
             {
                 // The first Upper point gets the same test, upward to Y 0 against the Lower lines.
-                Point topLeftPoint = new Point(m_posCurr.X, 0);
+                Point topLeftPoint = new Point(posCurr.X, 0);
 
                 foreach (Line line in LowerLines)
                 {
                     if (!HasIntersection(line.X1, line.Y1, line.X2, line.Y2,
-                                         m_posCurr.X, m_posCurr.Y, topLeftPoint.X, topLeftPoint.Y)
+                                         posCurr.X, posCurr.Y, topLeftPoint.X, topLeftPoint.Y)
                         )
                         continue;
 
@@ -1117,13 +1117,13 @@ namespace APF
             // After the first point, the click is taken where UserControl_MouseMove last let the
             // line end, so a click past its checks is not stored.
             if (CurrentLine != null)
-                m_posCurr = new Point(CurrentLine.X2, CurrentLine.Y2);
+                posCurr = new Point(CurrentLine.X2, CurrentLine.Y2);
 
             //Store start pos for future references
-            startX = m_posCurr.X;
+            startX = posCurr.X;
             // UserControl_MouseMove treats non-zero startX and startY as a sign that a point
             // exists.
-            startY = m_posCurr.Y;
+            startY = posCurr.Y;
 
             //Save Point
             SavePoint(startX, startY);
@@ -1132,7 +1132,7 @@ namespace APF
             CurrentLine = CreateLine(startX, startY, startX, startY, m_drawingMode);
 
             //Create ellipse around point too
-            Ellipse newElip = CreateEllipse(m_posCurr.X, m_posCurr.Y, m_drawingMode);
+            Ellipse newElip = CreateEllipse(posCurr.X, posCurr.Y, m_drawingMode);
             switch (m_drawingMode)
             {
                 // Tag is set before Add, so it equals the ellipse's index, which is also its
@@ -1339,16 +1339,16 @@ namespace APF
                 return;
 
             // Moves left of the last point are ignored, so X never decreases along a border.
-            Point m_posCurr = e.GetPosition(G);
+            Point posCurr = e.GetPosition(G);
             //we can go left, 
-            if (m_posCurr.X < CurrentLine.X1)
+            if (posCurr.X < CurrentLine.X1)
                 return;
 
             // The crossing test runs in fractions against the stored points of the opposite
             // border, so CurrentLine's start is converted back to match. A move that would cross
             // returns and leaves the line at its last allowed end.
-            double XP = GetPctX(m_posCurr.X);
-            double YP = GetPctY(m_posCurr.Y);
+            double XP = GetPctX(posCurr.X);
+            double YP = GetPctY(posCurr.Y);
             //but should not cross
             switch (m_drawingMode)
             {
@@ -1372,12 +1372,12 @@ namespace APF
             }
 
             //no obstacles - the way is open
-            CurrentLine.X2 = m_posCurr.X;
-            CurrentLine.Y2 = m_posCurr.Y;
+            CurrentLine.X2 = posCurr.X;
+            CurrentLine.Y2 = posCurr.Y;
 
             // The angle is reported only for accepted moves.
             if (OnAngleChanged != null)
-                OnAngleChanged(this, GetAngle(CurrentLine.X1, m_posCurr.X, CurrentLine.Y1, m_posCurr.Y));
+                OnAngleChanged(this, GetAngle(CurrentLine.X1, posCurr.X, CurrentLine.Y1, posCurr.Y));
         }
 
         /// <summary>
