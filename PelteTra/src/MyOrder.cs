@@ -55,9 +55,9 @@ namespace PelteTra
   	/// </summary>
   	public static bool IsActive(MyOrder order)
   	{
-      int state = (int)order.state;
-      return state >= (int)OrderState.ST_ORDER_STATE_PENDING && state < (int)OrderState.ST_ORDER_STATE_EXPIRED ||
-             state == (int)OrderState.ST_ORDER_STATE_PARTIAL;
+      OrderState state = order.state;
+      return state >= OrderState.ST_ORDER_STATE_PENDING && state < OrderState.ST_ORDER_STATE_EXPIRED ||
+             state == OrderState.ST_ORDER_STATE_PARTIAL;
   	}
     
   	/// <summary>
@@ -65,9 +65,8 @@ namespace PelteTra
   	/// </summary>
   	public static bool IsActive(OrderState state)
   	{
-      int s = (int)state;
-      return s >= (int)OrderState.ST_ORDER_STATE_PENDING && s < (int)OrderState.ST_ORDER_STATE_EXPIRED ||
-             s == (int)OrderState.ST_ORDER_STATE_PARTIAL;
+      return state >= OrderState.ST_ORDER_STATE_PENDING && state < OrderState.ST_ORDER_STATE_EXPIRED ||
+             state == OrderState.ST_ORDER_STATE_PARTIAL;
   	}
     
 	/// <summary>
@@ -75,16 +74,15 @@ namespace PelteTra
 	/// </summary>
 	public static bool IsNotActive(MyOrder order)
   	{
-      int state = (int)order.state;
-      return state >= (int)OrderState.ST_ORDER_STATE_EXPIRED &&
-	     state != (int)OrderState.ST_ORDER_STATE_PARTIAL;
+      OrderState state = order.state;
+      return state >= OrderState.ST_ORDER_STATE_EXPIRED &&
+	     state != OrderState.ST_ORDER_STATE_PARTIAL;
   	}
   	
   	public static bool IsNotActive(OrderState state)
   	{
-      int s = (int)state;
-      return s >= (int)OrderState.ST_ORDER_STATE_EXPIRED &&
-        	  s != (int)OrderState.ST_ORDER_STATE_PARTIAL;
+      return state >= OrderState.ST_ORDER_STATE_EXPIRED &&
+        	  state != OrderState.ST_ORDER_STATE_PARTIAL;
   	}
   	
   	/// <summary>
