@@ -41,8 +41,8 @@ namespace PelteTra
       }
     }
     /// <summary>
-    /// Writes straight into the shared format object; a negative or too large value makes
-    /// NumberFormatInfo throw.
+    /// Writes straight into this security's own format object; a negative or too large value
+    /// makes NumberFormatInfo throw.
     /// </summary>
     public int decimals
     {

@@ -8,7 +8,7 @@ namespace PelteTra
   public sealed class UserAccount
   {
     /// <summary>
-    /// Uses the culture-sensitive string CompareTo and throws if x or y is null; a null portfolio
+    /// Uses the culture-sensitive string.Compare and throws if x or y is null; a null portfolio
     /// sorts before any other.
     /// </summary>
     private struct UAC : IComparer<UserAccount> { public int Compare(UserAccount x, UserAccount y) { return string.Compare(x.portfolio, y.portfolio); } }
