@@ -21,7 +21,7 @@ namespace NotificationRouter
         {
             get { 
                 double diff = senttime - rcvdtime;
-                return diff  / (double)tickCount;
+                return diff / tickCount;
             }
         }
     }

@@ -17,7 +17,6 @@ namespace installer_validation
 
         internal static int checkRegistered()
         {
-            int result;
             IntPtr ptr = IntPtr.Zero;
 
             try
@@ -38,8 +37,7 @@ namespace installer_validation
                 {
                     // 1 means the chart class is missing, 2 the trade-script class; 0 means both
                     // were created. The chart check runs first, so 1 wins when both are absent.
-                    result = 1;
-                    return result;
+                    return 1;
                 }
             }
 
@@ -55,8 +53,7 @@ namespace installer_validation
             {
                 if ((uint)ex.ErrorCode == REGDB_E_CLASSNOTREG)
                 {
-                    result = 2;
-                    return result;
+                    return 2;
                 }
             }
 
